@@ -120,8 +120,8 @@ namespace CsaAnalyzer
 
 		public CsaImageBuilder(CsaAnalyzer csaAnalyzer, Graphics graphics, Rectangle rect)
 		{
-			m_bitmaps[0] = new Bitmap(rect.Width, rect.Height, graphics);
-			m_bitmaps[1] = new Bitmap(rect.Width, rect.Height, graphics);
+			m_bitmaps[0] = new Bitmap(rect.Right, rect.Bottom, graphics);
+			m_bitmaps[1] = new Bitmap(rect.Right, rect.Bottom, graphics);
 			m_graphics[0] = Graphics.FromImage(m_bitmaps[0]);
 			m_graphics[1] = Graphics.FromImage(m_bitmaps[1]);
 			m_bitmapIndex = 0;
@@ -438,7 +438,7 @@ namespace CsaAnalyzer
 				{
 					eventTextHeight = m_graphics[m_bitmapIndex].MeasureString("H", m_eventsFont).Height;
 					// The event text is centred vertically on the pixel row of its time.
-					m_graphics[m_bitmapIndex].DrawString(ev.text, m_eventsFont, m_eventsBrush, 0, pixel - (int)(eventTextHeight/2));
+					m_graphics[m_bitmapIndex].DrawString(ev.text, m_eventsFont, m_eventsBrush, m_eventsRect.Left, pixel - (int)(eventTextHeight/2));
 				}
 			}
 
