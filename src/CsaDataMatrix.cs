@@ -17,6 +17,8 @@ namespace CsaAnalyzer
 		private int m_freqRangeHz;
 		private bool m_removeAverage;
 		private double[] m_freqSteps;       // Hz between two spectrum bins, per channel
+		private double[] m_cos;             // cos and sin of 2 pi m / N, m = 0 .. N - 1, for an
+		private double[] m_sin;             // epoch of N samples
 		private float[][] m_epochData;      // the latest epoch, per channel
 		private float[][] m_powerSpectrum;  // its power at every bin, per channel
 
@@ -34,6 +36,15 @@ namespace CsaAnalyzer
 			m_freqSteps = new double[channelCount];
 			for (int channel = 0; channel < channelCount; channel++)
 				m_freqSteps[channel] = 1.0 / epochLengthSec;
+
+			m_cos = new double[m_scansPerEpoch];
+			m_sin = new double[m_scansPerEpoch];
+			for (int m = 0; m < m_scansPerEpoch; m++)
+			{
+				double angle = 2 * Math.PI * m / m_scansPerEpoch;
+				m_cos[m] = Math.Cos(angle);
+				m_sin[m] = Math.Sin(angle);
+			}
 		}
 
 		public int NumberOfSecondsForFFT
@@ -96,9 +107,9 @@ namespace CsaAnalyzer
 					double re = 0, im = 0;
 					for (int n = 0; n < sampleCount; n++)
 					{
-						double angle = 2 * Math.PI * ((long)k * n % sampleCount) / sampleCount;
-						re += samples[n] * Math.Cos(angle);
-						im -= samples[n] * Math.Sin(angle);
+						int m = (int)((long)k * n % sampleCount);
+						re += samples[n] * m_cos[m];
+						im -= samples[n] * m_sin[m];
 					}
 					double power = 2 * (re * re + im * im) / ((double)sampleCount * sampleCount);
 					spectrum[k] = (float)(logarithmic ? 10 * Math.Log10(power) : power);
