@@ -128,8 +128,10 @@ namespace CsaAnalyzer.Tests
 
 				Rectangle events = client.Analyzer.ScreenCsaImageBuilder.EventsRectangle;
 				int eventRow = events.Bottom - 9;
-				Assert.That(CountBlue(client.Image, events, eventRow - 4, eventRow + 4), Is.GreaterThan(10));
-				Assert.That(CountBlue(client.Image, events, events.Top, eventRow - 12), Is.EqualTo(0));
+				Assert.That(TestClient.Count(client.Image, Rectangle.FromLTRB(events.Left, eventRow - 4, events.Right, eventRow + 5),
+					TestClient.Bluish), Is.GreaterThan(10));
+				Assert.That(TestClient.Count(client.Image, Rectangle.FromLTRB(events.Left, events.Top, events.Right, eventRow - 11),
+					TestClient.Bluish), Is.EqualTo(0));
 			}
 		}
 
@@ -284,19 +286,12 @@ namespace CsaAnalyzer.Tests
 				Rectangle margins = new Rectangle(settings.Margins.Left, settings.Margins.Top,
 					settings.PaperSize.Width - settings.Margins.Left - settings.Margins.Right,
 					settings.PaperSize.Height - settings.Margins.Top - settings.Margins.Bottom);
-				// The right end of the last channel, and the labels under the right half.
-				int blue = 0, black = 0;
-				for (int y = margins.Bottom - 40; y < margins.Bottom; y++)
-					for (int x = margins.Left + margins.Width / 2; x < margins.Right; x++)
-					{
-						Color color = page.GetPixel(x, y);
-						blue += x >= margins.Right - 100 && color.ToArgb() == Color.Blue.ToArgb() ? 1 : 0;
-						black += y >= margins.Bottom - 15 && color.R + color.G + color.B < 200 ? 1 : 0;
-					}
-				Assert.That(blue, Is.GreaterThan(20));
-				Assert.That(black, Is.GreaterThan(5));
-				Rectangle events = new Rectangle(margins.Left, margins.Bottom - 60, 80, 60);
-				Assert.That(CountBlue(page, events, events.Top, events.Bottom), Is.GreaterThan(10));
+				// The right end of the last channel, the labels under the right half and the event.
+				Assert.That(TestClient.Count(page, Rectangle.FromLTRB(margins.Right - 100, margins.Bottom - 40, margins.Right, margins.Bottom),
+					delegate(Color pixel) { return pixel.ToArgb() == Color.Blue.ToArgb(); }), Is.GreaterThan(20));
+				Assert.That(TestClient.Count(page, Rectangle.FromLTRB(margins.Left + margins.Width / 2, margins.Bottom - 15, margins.Right, margins.Bottom),
+					delegate(Color pixel) { return pixel.R + pixel.G + pixel.B < 200; }), Is.GreaterThan(5));
+				Assert.That(TestClient.Count(page, new Rectangle(margins.Left, margins.Bottom - 60, 80, 60), TestClient.Bluish), Is.GreaterThan(10));
 			}
 		}
 
@@ -317,18 +312,6 @@ namespace CsaAnalyzer.Tests
 			while (client.CountPixels(Color.Red, 0, height + 1, height + 1) > 0)
 				height++;
 			return height;
-		}
-
-		private static int CountBlue(Bitmap image, Rectangle area, int fromY, int toY)
-		{
-			int count = 0;
-			for (int y = Math.Max(fromY, area.Top); y <= toY && y < area.Bottom; y++)
-				for (int x = area.Left; x < area.Right; x++)
-				{
-					Color color = image.GetPixel(x, y);
-					count += color.B - color.R > 100 && color.B - color.G > 100 ? 1 : 0;
-				}
-			return count;
 		}
 
 		private static Control Find(Form dialog, string name)

@@ -106,12 +106,26 @@ namespace CsaAnalyzer.Tests
 		{
 			Rectangle csa = Analyzer.ScreenCsaImageBuilder.CsaRectangle;
 			int width = csa.Width / 2;
+			return Count(Image, Rectangle.FromLTRB(csa.Left + width * channel, csa.Bottom - toRowUp,
+				csa.Left + width * (channel + 1), csa.Bottom - fromRowUp + 1), delegate(Color pixel) { return pixel.ToArgb() == color.ToArgb(); });
+		}
+
+		/// <summary>
+		/// Counts the pixels within the area, as far as it lies in the image, that match.
+		/// </summary>
+		public static int Count(Bitmap image, Rectangle area, Predicate<Color> match)
+		{
+			area.Intersect(new Rectangle(Point.Empty, image.Size));
 			int count = 0;
-			for (int y = csa.Bottom - toRowUp; y <= csa.Bottom - fromRowUp; y++)
-				for (int x = csa.Left + width * channel; x < csa.Left + width * (channel + 1); x++)
-					if (y >= 0 && y < Image.Height && x < Image.Width && Image.GetPixel(x, y).ToArgb() == color.ToArgb())
-						count++;
+			for (int y = area.Top; y < area.Bottom; y++)
+				for (int x = area.Left; x < area.Right; x++)
+					count += match(image.GetPixel(x, y)) ? 1 : 0;
 			return count;
+		}
+
+		public static bool Bluish(Color pixel)
+		{
+			return pixel.B - pixel.R > 100 && pixel.B - pixel.G > 100;
 		}
 
 		public void Dispose()
