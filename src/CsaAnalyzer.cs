@@ -306,7 +306,7 @@ namespace CsaAnalyzer
 			//--------------------------------------------------
 			// MoveToMarker if we are starting at a particular scan.
 			//--------------------------------------------------
-			if (CurrentScan != MAXSCAN && AnalyzerMode == RunAnalyzerMode.RECORDED)
+			if (CurrentScan != MAXSCAN && AnalyzerMode == RunAnalyzerMode.RECORDED && OnGotoScan != null)
 				OnGotoScan(CurrentScan);
 
 			//--------------------------------------------------------
@@ -334,8 +334,8 @@ namespace CsaAnalyzer
 				m_csaDataBuffer = new CsaDataBuffer(
 					m_eegBuffer, m_examTechInfo, 100);
 
-				// Without a screen panel no image builder is created, so DrawCsa and
-				// ScreenCsaSizeChanged return early.
+				// Without a screen panel no image builder is created, so DoCsa, DrawCsa and
+				// ScreenCsaSizeChanged draw nothing.
 				if (m_screenCsaPanel != null)
 				{
 					m_screenCsaImageBuilder = new CsaImageBuilder(
@@ -449,6 +449,8 @@ namespace CsaAnalyzer
 			m_csaDataBuffer.AddAnalysisResult(m_csaDataMatrix);
 			m_nCsaCalculated += 1;
 
+			if (m_screenCsaImageBuilder == null)
+				return 1;
 			m_screenCsaImageBuilder.DrawNextCsa();
 			m_screenCsaPanel.Invalidate(m_screenCsaImageBuilder.CsaRectangle);
 

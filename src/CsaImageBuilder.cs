@@ -140,14 +140,18 @@ namespace CsaAnalyzer
 
 		public void Resize(Size newSize, Graphics g)
 		{
-			// A zero or negative size frees both buffers and leaves them null. The drawing methods
-			// check for this null and return early.
-			if (newSize.Width <= 0 || newSize.Height <= 0)
+			// The old buffers are freed first; after a zero size they are null already. A zero or
+			// negative size leaves them null. The drawing methods check for this null and return
+			// early.
+			if (m_graphics[0] != null)
 			{
 				m_graphics[0].Dispose();
 				m_graphics[1].Dispose();
 				m_bitmaps[0].Dispose();
 				m_bitmaps[1].Dispose();
+			}
+			if (newSize.Width <= 0 || newSize.Height <= 0)
+			{
 				m_graphics[0] = null;
 				m_graphics[1] = null;
 				m_bitmaps[0] = null;
@@ -217,14 +221,14 @@ namespace CsaAnalyzer
 				// The clip width leaves the channel gap free, so a long label cannot run into the
 				// next field.
 				clipRect.Width = fieldWidth - s_gapBetweenChannelsInPixels;
-				m_graphics[m_bitmapIndex].Clip = new Region(clipRect);
+				m_graphics[m_bitmapIndex].SetClip(clipRect);
 				
 				// draw the clipped label
 				m_graphics[m_bitmapIndex].DrawString(label, m_labelsFont, m_labelsBrush, x2, m_labelsRect.Top);
 			}
 
 			// set the final clip to draw into
-			m_graphics[m_bitmapIndex].Clip = new Region(m_pictureRect);
+			m_graphics[m_bitmapIndex].SetClip(m_pictureRect);
 		}			
 		
 		// Allocates drawing point array, which needs to be big enough to cater for each channel which can have a different FreqStep
@@ -424,7 +428,7 @@ namespace CsaAnalyzer
 			m_graphics[m_bitmapIndex].FillRectangle(m_backgroundBrush, m_eventsExRect);
 
 			// impose clipping
-			m_graphics[m_bitmapIndex].Clip = new Region(m_eventsExRect);
+			m_graphics[m_bitmapIndex].SetClip(m_eventsExRect);
 
 			ulong scan;
 			int pixel;
@@ -443,7 +447,7 @@ namespace CsaAnalyzer
 			}
 
 			// set the final clip to draw into
-			m_graphics[m_bitmapIndex].Clip = new Region(m_pictureRect);
+			m_graphics[m_bitmapIndex].SetClip(m_pictureRect);
 		}
 	}
 }

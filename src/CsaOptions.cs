@@ -487,10 +487,11 @@ namespace CsaAnalyzer {
             // get high freq boost
             m_csaAnalyzer.m_highFreqBoost = Convert.ToSingle(this.comboBoxHighFreqBoost.Text);
             // get gain
-            float gainVal = Convert.ToSingle(this.comboBoxGain.Text);
+            float gainVal;
+            // The gain box is editable, so text that is not a number keeps the current gain.
+            if (!Single.TryParse(this.comboBoxGain.Text, out gainVal)) gainVal = m_csaAnalyzer.m_gain;
             // Gain has a floor of 0.0001. For example, an entered "0" or "-2" is stored as
-            // 0.0001f. The gain box is editable, so text that is not a number makes
-            // Convert.ToSingle throw a FormatException before this line is reached.
+            // 0.0001f.
             if (gainVal > 0.0001) m_csaAnalyzer.m_gain = gainVal;
             else m_csaAnalyzer.m_gain = 0.0001f;
             // get csa/dsa
@@ -508,18 +509,22 @@ namespace CsaAnalyzer {
             // get artifact rejection
             m_csaAnalyzer.m_artifactRejectionOn = this.checkBoxArtifactRejection.Checked;
             // The trace count is read even when rejection is off, so the last chosen count is kept
-            // for the next time.
-            m_csaAnalyzer.m_artifactRejectionTraces = Convert.ToInt32(this.comboBoxArtifactRejectionTraces.Text);
+            // for the next time. Like the other editable boxes below, text that is not a number
+            // keeps the current value.
+            int traces;
+            if (Int32.TryParse(this.comboBoxArtifactRejectionTraces.Text, out traces)) m_csaAnalyzer.m_artifactRejectionTraces = traces;
             // get autoprint
             m_csaAnalyzer.m_autoPrintOn = this.checkBoxAutoPrint.Checked;
             // The interval is read even when auto print is off, so the last chosen interval is
             // kept.
-            m_csaAnalyzer.m_autoPrintIntervalMin = Convert.ToInt32(this.comboBoxAutoPrintInterval.Text);
+            int interval;
+            if (Int32.TryParse(this.comboBoxAutoPrintInterval.Text, out interval)) m_csaAnalyzer.m_autoPrintIntervalMin = interval;
             // get spectral edge
             m_csaAnalyzer.m_spectralEdgeShow = this.checkBoxSpecEdge.Checked;
             // This box is editable, so any number can be typed in, not only the listed
             // percentages.
-            m_csaAnalyzer.m_spectralEdgePercent = Convert.ToDouble(this.comboBoxSpecEdgeValue.Text);
+            double percent;
+            if (Double.TryParse(this.comboBoxSpecEdgeValue.Text, out percent)) m_csaAnalyzer.m_spectralEdgePercent = percent;
             // The text must be a SpectralEdgeMode name, which holds because the Load handler
             // rebuilds these items from the enum.
             m_csaAnalyzer.m_spectralEdgeMode = (SpectralEdgeMode) Enum.Parse(typeof(SpectralEdgeMode), this.comboBoxSpecEdgeMode.Text);

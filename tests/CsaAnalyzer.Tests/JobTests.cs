@@ -86,6 +86,10 @@ namespace CsaAnalyzer.Tests
 				Assert.That(client.Analyzer.SetAction("Step CSA,WholeExam"), Is.EqualTo(1));
 				Assert.That(client.Analyzer.CsaCalculatedCount, Is.EqualTo(3));
 				Assert.That(client.Position, Is.EqualTo(6 * TestClient.Rate));
+				// A client that does not move to a scan still steps.
+				client.Analyzer.OnGotoScan -= client.GotoScan;
+				client.Analyzer.StepClick();
+				Assert.That(client.Analyzer.CsaCalculatedCount, Is.EqualTo(4));
 			}
 		}
 
@@ -177,6 +181,15 @@ namespace CsaAnalyzer.Tests
 				Setup(client, delegate(Form dialog)
 				{
 					Assert.That(Find(dialog, "comboBoxGain").Text, Is.EqualTo("0.0001"));
+					// A gain that is not a number keeps the gain; the settings after it still apply.
+					Find(dialog, "comboBoxGain").Text = "high";
+					((CheckBox)Find(dialog, "checkBoxArtifactRejection")).Checked = false;
+					dialog.AcceptButton.PerformClick();
+				});
+				Setup(client, delegate(Form dialog)
+				{
+					Assert.That(Find(dialog, "comboBoxGain").Text, Is.EqualTo("0.0001"));
+					Assert.That(((CheckBox)Find(dialog, "checkBoxArtifactRejection")).Checked, Is.False);
 					dialog.CancelButton.PerformClick();
 				});
 			}
@@ -260,6 +273,12 @@ namespace CsaAnalyzer.Tests
 				client.ExamScans = 6 * TestClient.Rate;
 				client.Analyzer.RunClick();
 				int width = client.Analyzer.ScreenCsaImageBuilder.CsaRectangle.Width;
+				Bitmap before = client.Image;
+				client.HostForm.ClientSize = new Size(800, 500);
+				// The old image was freed; then twice no room below the toolbar, as when minimized.
+				Assert.Throws<ArgumentException>(delegate { before.GetPixel(0, 0); });
+				client.HostForm.ClientSize = new Size(640, 10);
+				client.HostForm.ClientSize = new Size(600, 10);
 				client.HostForm.ClientSize = new Size(800, 500);
 				Application.DoEvents();
 				Panel panel = ((CsaForm)client.HostPanel.Controls[0]).CsaPanel;

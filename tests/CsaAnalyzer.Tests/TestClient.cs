@@ -56,7 +56,7 @@ namespace CsaAnalyzer.Tests
 						Feed(Math.Min(nEpoch, ExamScans - (int)Position));
 			};
 			Analyzer.OnStopPlay += delegate { FeedMode = -1; };
-			Analyzer.OnGotoScan += delegate(uint scan) { Position = scan; };
+			Analyzer.OnGotoScan += GotoScan;
 			Analyzer.OnGetNextEegEventReset += delegate(string types, uint from, uint to)
 			{
 				m_pendingEvents.Clear();
@@ -72,6 +72,11 @@ namespace CsaAnalyzer.Tests
 			Analyzer.OnGiveFocusToClient += delegate { FocusGiven = true; };
 			Analyzer.OpenAnalyzer((int)HostPanel.Handle, (int)RunAnalyzerMode.RECORDED);
 			Application.DoEvents();
+		}
+
+		public void GotoScan(uint scan)
+		{
+			Position = scan;
 		}
 
 		/// <summary>
