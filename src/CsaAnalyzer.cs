@@ -3,10 +3,8 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using FenreLin.BData;
 using EegAnalyzersB;
 using EegAnalyzersB.Interfaces;
-using System.Runtime.CompilerServices;
 
 namespace CsaAnalyzer
 {
@@ -246,7 +244,7 @@ namespace CsaAnalyzer
 			//--------------------------------------------------
 			// This analyzer supports control from a client program.
 			//--------------------------------------------------
-			m_iRunAnalyzerEvents = (IRunAnalyzerEvents) this;
+			m_iRunAnalyzerEvents = this;
 		}
 	    
 		//-------------------------------------------------------------------------
@@ -264,7 +262,7 @@ namespace CsaAnalyzer
 			//--------------------------------------------------
 
 			m_csaForm = new CsaForm(this);
-			m_mainForm = (Form)m_csaForm;
+			m_mainForm = m_csaForm;
 			m_csaForm.Analyzer = this;
 			m_screenCsaPanel = m_csaForm.CsaPanel;
 
@@ -282,8 +280,8 @@ namespace CsaAnalyzer
 		{
 			// A zero from the base class means the data was not accepted. In that case nothing is
 			// drawn and no spectrum is calculated.
-			int error = base.FeedData(numberOfArrayElements, dataArray, scanNumber, timeMsec);
-			if (error == 0)
+			int result = base.FeedData(numberOfArrayElements, dataArray, scanNumber, timeMsec);
+			if (result == 0)
 				return 0;
 
 			//--------------------------------------------------
@@ -346,8 +344,8 @@ namespace CsaAnalyzer
 				}
 			}
 
-			int error = base.StartAnalyzer();
-			if (error == 0)
+			int result = base.StartAnalyzer();
+			if (result == 0)
 				return 0;
 			return 1;
 		}
