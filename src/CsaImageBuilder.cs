@@ -1,8 +1,6 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using EegAnalyzersB;
 using FenreLin.BData;
 
 namespace CsaAnalyzer
@@ -84,18 +82,17 @@ namespace CsaAnalyzer
 
 		public CsaImageBuilder(CsaAnalyzer csaAnalyzer, Panel panel)
 		{
-			Graphics offScreenGraphics = Graphics.FromHwnd(panel.Handle);
-			m_bitmaps[0] = new Bitmap(panel.Size.Width, panel.Size.Height, offScreenGraphics);
-			m_bitmaps[1] = new Bitmap(panel.Size.Width, panel.Size.Height, offScreenGraphics);
+			Graphics panelGraphics = Graphics.FromHwnd(panel.Handle);
+			m_bitmaps[0] = new Bitmap(panel.Size.Width, panel.Size.Height, panelGraphics);
+			m_bitmaps[1] = new Bitmap(panel.Size.Width, panel.Size.Height, panelGraphics);
 			// The panel's Graphics is only needed to match the bitmap format. The bitmaps get
 			// their own Graphics objects.
-			offScreenGraphics.Dispose();
+			panelGraphics.Dispose();
 			
 			m_graphics[0] = Graphics.FromImage(m_bitmaps[0]);
 			m_graphics[1] = Graphics.FromImage(m_bitmaps[1]);
 			m_bitmapIndex = 0;
-			RectangleF rectangleF = m_graphics[0].VisibleClipBounds;
-			m_pictureRect = Rectangle.Round(rectangleF);
+			m_pictureRect = Rectangle.Round(m_graphics[0].VisibleClipBounds);
 
 			m_csaFillBrush = new SolidBrush(m_csaBackgroundColor);
 			m_csaBackgroundBrush = new SolidBrush(m_csaBackgroundColor);
@@ -162,8 +159,7 @@ namespace CsaAnalyzer
 			m_bitmaps[1] = new Bitmap(newSize.Width, newSize.Height, g);
 			m_graphics[0] = Graphics.FromImage(m_bitmaps[0]);
 			m_graphics[1] = Graphics.FromImage(m_bitmaps[1]);
-			RectangleF rectangleF = m_graphics[0].VisibleClipBounds;
-			m_pictureRect = Rectangle.Round(rectangleF);
+			m_pictureRect = Rectangle.Round(m_graphics[0].VisibleClipBounds);
 
 			SetupRegions();
 		}
@@ -172,8 +168,7 @@ namespace CsaAnalyzer
 		{
 			int eventsTextWidth, labelsTextHeight;
 
-			SizeF lengthSizeF = m_graphics[0].MeasureString("Events template text", m_eventsFont);
-			eventsTextWidth = (int)lengthSizeF.Width;
+			eventsTextWidth = (int)m_graphics[0].MeasureString("Events template text", m_eventsFont).Width;
 
 			labelsTextHeight = (int)m_graphics[0].MeasureString("Labels", m_labelsFont).Height;
 
@@ -208,7 +203,7 @@ namespace CsaAnalyzer
 				string label = m_csaDataBuffer.CsaChannelBuffers[channelIndex].Channel.name;
 				
 				// work out after how many pixels this label starts
-				float fieldWidth = (float)m_labelsRect.Width / (float)channelCount;
+				float fieldWidth = (float)m_labelsRect.Width / channelCount;
 				float labelWidth = m_graphics[0].MeasureString(label, m_labelsFont).Width;
 				float x1 = m_labelsRect.Left + fieldWidth * channelIndex;
 				float x2 = x1 + (fieldWidth - labelWidth) / 2;
@@ -259,7 +254,7 @@ namespace CsaAnalyzer
 			int channelCount = m_csaDataBuffer.CsaChannelBuffers.Length;
 			for (int channel = 0; channel < channelCount; channel++)
 			{
-				float channelWidth = (float)m_csaRect.Width / (float)channelCount;
+				float channelWidth = (float)m_csaRect.Width / channelCount;
 				int channelLeft = (int)(m_csaRect.Left + channelWidth * channel);
 				int channelWidthInt = (int)(channelWidth - s_gapBetweenChannelsInPixels);
 				m_graphics[bitmapIndex].FillRectangle(m_csaBackgroundBrush, channelLeft, m_csaRect.Top, channelWidthInt, m_csaRect.Height);
@@ -306,7 +301,7 @@ namespace CsaAnalyzer
 			int nextGraphicsIndex = (1 + m_bitmapIndex) % 2;
 			for (int channel = 0; channel < channelCount; channel++)
 			{
-				float channelFieldWidth = (float)m_csaRect.Width / (float)channelCount;
+				float channelFieldWidth = (float)m_csaRect.Width / channelCount;
 				int channelLeft = (int)(m_csaRect.Left + channelFieldWidth * channel);
 				int channelWidthInt = (int)(channelFieldWidth - s_gapBetweenChannelsInPixels);
 				m_graphics[nextGraphicsIndex].FillRectangle(m_csaBackgroundBrush, channelLeft, m_csaRect.Top, channelWidthInt, m_csaRect.Height);
@@ -337,7 +332,7 @@ namespace CsaAnalyzer
 			int channelCount = m_csaDataBuffer.CsaChannelBuffers.Length;
 			for (int channel = 0; channel < channelCount; channel++)
 			{
-				float channelWidth = (float)m_csaRect.Width / (float)channelCount;
+				float channelWidth = (float)m_csaRect.Width / channelCount;
 				float channelLeft = m_csaRect.Left + channelWidth * channel;
 
 				// get next to draw, linelength an array of points 
@@ -367,7 +362,7 @@ namespace CsaAnalyzer
 					if (m_csaAnalyzer.m_artifactRejectionOn 
 						&& linePixels > (m_csaAnalyzer.m_artifactRejectionTraces * s_pixelsToScroll))
 						dashed = true;
-					m_points[channel][j].Y = bottomOfLastLine - (int)(line[j] / 10 * m_csaAnalyzer.m_gain);
+					m_points[channel][j].Y = bottomOfLastLine - (int)linePixels;
 					m_points[channel][j].X = (int)(channelLeft + j * pixelsPerFreq);
 				}
 
@@ -413,8 +408,7 @@ namespace CsaAnalyzer
 			// The bottom of the events area is the current CSA scan. The top lies one events-area
 			// height of pixel rows earlier.
 			double topScan = bottomScan - m_eventsRect.Height * scansPerCsa;
-			int pixel = m_eventsRect.Top + (int)(((double)scan - topScan) / (bottomScan - topScan) * m_eventsRect.Height);
-			return pixel;
+			return m_eventsRect.Top + (int)((scan - topScan) / (bottomScan - topScan) * m_eventsRect.Height);
 		}
 
 		private void DrawEvents()
