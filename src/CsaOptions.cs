@@ -1,6 +1,4 @@
 using System;
-using System.Drawing;
-using System.ComponentModel;
 using System.Windows.Forms;
 
 using EegAnalyzersB;
@@ -16,8 +14,8 @@ namespace CsaAnalyzer {
         private System.Windows.Forms.Label labelEpochLength;
         private System.Windows.Forms.ComboBox comboBoxFrequency;
         private System.ComponentModel.Container components = null;
-        private System.Windows.Forms.GroupBox groupBox1;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.GroupBox groupBoxSpecEdge;
+        private System.Windows.Forms.Label labelSpecEdge;
         private System.Windows.Forms.CheckBox checkBoxSpecEdge;
         private System.Windows.Forms.ComboBox comboBoxSpecEdgeValue;
         private System.Windows.Forms.ComboBox comboBoxSpecEdgeMode;
@@ -27,7 +25,7 @@ namespace CsaAnalyzer {
         private System.Windows.Forms.Label labelAutoPrintInterval;
         private System.Windows.Forms.ComboBox comboBoxAutoPrintInterval;
         private System.Windows.Forms.Label labelArtifact;
-        private System.Windows.Forms.GroupBox groupBox2;
+        private System.Windows.Forms.GroupBox groupBoxArtifact;
         private System.Windows.Forms.ComboBox comboBoxArtifactRejectionTraces;
         private System.Windows.Forms.Label labelAutoPrint;
         private System.Windows.Forms.CheckBox checkBoxArtifactRejection;
@@ -76,8 +74,8 @@ namespace CsaAnalyzer {
             this.labelEpochLength = new System.Windows.Forms.Label();
             this.labelFreq = new System.Windows.Forms.Label();
             this.comboBoxFrequency = new System.Windows.Forms.ComboBox();
-            this.groupBox1 = new System.Windows.Forms.GroupBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.groupBoxSpecEdge = new System.Windows.Forms.GroupBox();
+            this.labelSpecEdge = new System.Windows.Forms.Label();
             this.checkBoxSpecEdge = new System.Windows.Forms.CheckBox();
             this.comboBoxSpecEdgeValue = new System.Windows.Forms.ComboBox();
             this.comboBoxSpecEdgeMode = new System.Windows.Forms.ComboBox();
@@ -88,7 +86,7 @@ namespace CsaAnalyzer {
             this.comboBoxAutoPrintInterval = new System.Windows.Forms.ComboBox();
             this.labelAutoPrintInterval = new System.Windows.Forms.Label();
             this.labelArtifact = new System.Windows.Forms.Label();
-            this.groupBox2 = new System.Windows.Forms.GroupBox();
+            this.groupBoxArtifact = new System.Windows.Forms.GroupBox();
             this.labelArtifactRejectionTraces = new System.Windows.Forms.Label();
             this.comboBoxArtifactRejectionTraces = new System.Windows.Forms.ComboBox();
             this.checkBoxArtifactRejection = new System.Windows.Forms.CheckBox();
@@ -147,24 +145,24 @@ namespace CsaAnalyzer {
             this.comboBoxFrequency.Size = new System.Drawing.Size(88, 21);
             this.comboBoxFrequency.TabIndex = 3;
             // 
-            // groupBox1
+            // groupBoxSpecEdge
             // 
-            this.groupBox1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.groupBoxSpecEdge.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
                 | System.Windows.Forms.AnchorStyles.Right)));
-            this.groupBox1.Enabled = false;
-            this.groupBox1.Location = new System.Drawing.Point(64, 156);
-            this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(382, 4);
-            this.groupBox1.TabIndex = 4;
-            this.groupBox1.TabStop = false;
+            this.groupBoxSpecEdge.Enabled = false;
+            this.groupBoxSpecEdge.Location = new System.Drawing.Point(64, 156);
+            this.groupBoxSpecEdge.Name = "groupBoxSpecEdge";
+            this.groupBoxSpecEdge.Size = new System.Drawing.Size(382, 4);
+            this.groupBoxSpecEdge.TabIndex = 4;
+            this.groupBoxSpecEdge.TabStop = false;
             // 
-            // label1
+            // labelSpecEdge
             // 
-            this.label1.Location = new System.Drawing.Point(16, 152);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(76, 16);
-            this.label1.TabIndex = 5;
-            this.label1.Text = "Spectral edge";
+            this.labelSpecEdge.Location = new System.Drawing.Point(16, 152);
+            this.labelSpecEdge.Name = "labelSpecEdge";
+            this.labelSpecEdge.Size = new System.Drawing.Size(76, 16);
+            this.labelSpecEdge.TabIndex = 5;
+            this.labelSpecEdge.Text = "Spectral edge";
             // 
             // checkBoxSpecEdge
             // 
@@ -263,16 +261,16 @@ namespace CsaAnalyzer {
             this.labelArtifact.TabIndex = 15;
             this.labelArtifact.Text = "Artifact rejection";
             // 
-            // groupBox2
+            // groupBoxArtifact
             // 
-            this.groupBox2.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.groupBoxArtifact.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
                 | System.Windows.Forms.AnchorStyles.Right)));
-            this.groupBox2.Location = new System.Drawing.Point(104, 212);
-            this.groupBox2.Name = "groupBox2";
-            this.groupBox2.Size = new System.Drawing.Size(342, 4);
-            this.groupBox2.TabIndex = 16;
-            this.groupBox2.TabStop = false;
-            this.groupBox2.Text = "groupBox2";
+            this.groupBoxArtifact.Location = new System.Drawing.Point(104, 212);
+            this.groupBoxArtifact.Name = "groupBoxArtifact";
+            this.groupBoxArtifact.Size = new System.Drawing.Size(342, 4);
+            this.groupBoxArtifact.TabIndex = 16;
+            this.groupBoxArtifact.TabStop = false;
+            this.groupBoxArtifact.Text = "groupBox2";
             // 
             // labelArtifactRejectionTraces
             // 
@@ -451,7 +449,7 @@ namespace CsaAnalyzer {
             this.Controls.Add(this.checkBoxArtifactRejection);
             this.Controls.Add(this.comboBoxArtifactRejectionTraces);
             this.Controls.Add(this.labelArtifactRejectionTraces);
-            this.Controls.Add(this.groupBox2);
+            this.Controls.Add(this.groupBoxArtifact);
             this.Controls.Add(this.labelArtifact);
             this.Controls.Add(this.labelAutoPrintInterval);
             this.Controls.Add(this.comboBoxAutoPrintInterval);
@@ -462,8 +460,8 @@ namespace CsaAnalyzer {
             this.Controls.Add(this.comboBoxSpecEdgeMode);
             this.Controls.Add(this.comboBoxSpecEdgeValue);
             this.Controls.Add(this.checkBoxSpecEdge);
-            this.Controls.Add(this.label1);
-            this.Controls.Add(this.groupBox1);
+            this.Controls.Add(this.labelSpecEdge);
+            this.Controls.Add(this.groupBoxSpecEdge);
             this.Controls.Add(this.comboBoxFrequency);
             this.Controls.Add(this.labelFreq);
             this.Controls.Add(this.labelEpochLength);
@@ -582,8 +580,7 @@ namespace CsaAnalyzer {
             this.comboBoxDsaColors.Items.Clear();
             // The designer's string items are replaced with boxed enum values. SelectedItem
             // compares items with Equals, so a string "Hot" would not match DsaColors.Hot.
-            Array csaColorsVals = Enum.GetValues(typeof(DsaColors));
-            foreach(DsaColors someColor in csaColorsVals){
+            foreach(DsaColors someColor in Enum.GetValues(typeof(DsaColors))){
                 this.comboBoxDsaColors.Items.Add(someColor);
             }
             // If the analyzer's value is not in the list, nothing is selected, and Enum.Parse in
@@ -621,8 +618,7 @@ namespace CsaAnalyzer {
             this.comboBoxSpecEdgeValue.Text = m_csaAnalyzer.m_spectralEdgePercent.ToString();
             // The mode list is rebuilt from the enum so that selecting the boxed enum value finds
             // a match.
-            Array specEdgeModeVals = Enum.GetValues(typeof(SpectralEdgeMode));
-            foreach(SpectralEdgeMode someMode in specEdgeModeVals){
+            foreach(SpectralEdgeMode someMode in Enum.GetValues(typeof(SpectralEdgeMode))){
                 this.comboBoxSpecEdgeMode.Items.Add(someMode);
             }
             this.comboBoxSpecEdgeMode.SelectedItem = m_csaAnalyzer.m_spectralEdgeMode;
