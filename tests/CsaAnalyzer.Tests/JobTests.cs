@@ -13,7 +13,7 @@ using NUnit.Framework;
 namespace CsaAnalyzer.Tests
 {
 	/// <summary>
-	/// One test a job of the analyzer, the test playing the client.
+	/// One test for each thing a user does with the analyzer, the test playing the client.
 	/// </summary>
 	[TestFixture, Apartment(ApartmentState.STA)]
 	public class JobTests

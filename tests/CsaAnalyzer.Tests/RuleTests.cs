@@ -7,7 +7,7 @@ using NUnit.Framework;
 namespace CsaAnalyzer.Tests
 {
 	/// <summary>
-	/// The rules that the jobs rest on: the spectrum, what FeedData takes and what the spectrum
+	/// The rules that the analyzer rests on: the spectrum, what FeedData takes and what the spectrum
 	/// buffer holds.
 	/// </summary>
 	[TestFixture, Apartment(ApartmentState.STA)]

@@ -41,7 +41,7 @@ namespace CsaAnalyzer.Tests
 
 			Analyzer.OnGetExamTechInfo += delegate(out string xml)
 			{
-				xml = "<ExamTechInfo SampleRate='128' StartTime='2026-01-01T08:00:00'>"
+				xml = "<ExamTechInfo SampleRate='" + Rate + "' StartTime='" + Start.ToString("s") + "'>"
 					+ "<Channel Name='C3' Color='Red'/><Channel Name='C4' Color='Blue'/></ExamTechInfo>";
 			};
 			Analyzer.OnSetActionsList += delegate(string actions) { Actions = actions; };
